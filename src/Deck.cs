@@ -39,8 +39,9 @@ public class Deck
             {
                 throw new FormatException($"\"{line}\" is not <copies> <title>, as in \"3 Slate Wall\".");
             }
-            CardInfo card = cardDatabase.GetCardOrNull(parts[1].Trim())
-                ?? throw new FormatException($"There is no card called \"{parts[1].Trim()}\". Check its spelling.");
+            string title = parts[1].Trim();
+            CardInfo card = cardDatabase.GetCardOrNull(title)
+                ?? throw new FormatException($"There is no card called \"{title}\". Check its spelling.");
             cards.AddRange(Enumerable.Repeat(card, copies));
         }
 

@@ -43,7 +43,7 @@ public class ImportDeckDialog : MonoBehaviour
         Deck deck;
         try
         {
-            deck = Deck.Read(mInput.text ?? "", mCardDatabase);
+            deck = Deck.Read(mInput.text, mCardDatabase);
         }
         catch (FormatException e)
         {

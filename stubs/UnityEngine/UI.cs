@@ -91,6 +91,6 @@ namespace TMPro
 
     public class TMP_InputField : UnityEngine.MonoBehaviour
     {
-        public string text;
+        public string text = "";
     }
 }

@@ -82,7 +82,7 @@ public class CardBrowser : MonoBehaviour
         float offsetRaw = (1.0f - mScrollbar.value) * numRightCards;
         // The 0.01 nudge keeps a value just under a whole number from truncating one step short.
         int offset = (int)(offsetRaw + 0.01f);
-        float interp = offsetRaw - (float)offset;
+        float interp = offsetRaw - offset;
 
         float scale = mPlayAreaWidth;
 

@@ -147,7 +147,7 @@ public class DeckWidget : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
             rightCard = cards.OrderByDescending(c => c.Type == CardType.Program)
                 .OrderByDescending(c => c.SubTypes.Contains(Subtype.Icebreaker))
                 .ThenByDescending(c => cardCounts[c])
-                .ThenByDescending(c => c.Faction == primaryFaction).FirstOrDefault(); ;
+                .ThenByDescending(c => c.Faction == primaryFaction).FirstOrDefault();
         }
         // A missing card shows the side's card back. For a side that is neither Corporation nor
         // Runner, both slots stay null and show backs.

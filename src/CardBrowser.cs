@@ -104,7 +104,7 @@ public class CardBrowser : MonoBehaviour
             // The last card in the list is placed first, in the lowest slot.
             int cardsIndex = mCards.Count - 1 - i;
             CardObject card = mCards[cardsIndex];
-            if (index >= 0 && index < 13)
+            if (index >= 0 && index < mPositions.Count)
             {
                 Vector3 pos = mPositions[index];
                 float rot = mRotations[index];

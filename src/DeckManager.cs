@@ -298,7 +298,7 @@ public class DeckManager : MonoBehaviour
             displayedDecks = mDeckRepository.CorpDecks.Concat(mDeckRepository.RunnerDecks).ToList();
         }
 
-        mDeckListWidget.GetComponent<DeckListWidget>().SpawnDecks(displayedDecks, mImageCache);
+        mDeckListWidget.SpawnDecks(displayedDecks, mImageCache);
 
         mEditButton.interactable = false;
         mDeleteButton.interactable = false;
